@@ -1,0 +1,28 @@
+using AndroidX.Core.Content;
+using AndroidX.Fragment.App;
+using MvvmCross;
+using MvvmCross.Platforms.Android;
+using MvvmCross.Platforms.Android.Views.Fragments;
+using AlveLia.Core.Services;
+using AlveLia.Core.ViewModels.Base;
+using AlveLia.Droid.Views.Main;
+using AlveLia.Droid.Views.Main.FragmentHandling.Menu;
+using AlveLia.Droid.Views.Main.FragmentHandling.Setting;
+
+namespace AlveLia.Droid.Services
+{
+    internal class PermissionService : IPermissionService
+    {
+        public const int REQUEST_CODE_STORAGE_PERMISSION = 1;
+        public void RequestStoragePermission()
+        {
+            var mvxAndroidCurrentTopActivity = Mvx.IoCProvider?.Resolve<IMvxAndroidCurrentTopActivity>();
+            var fragmentManager = (mvxAndroidCurrentTopActivity.Activity as MainContainerActivity).SupportFragmentManager;
+            var cnt = fragmentManager.FindFragmentById(Resource.Id.content_frame);
+
+            cnt.RequestPermissions(
+                new[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.ReadExternalStorage },
+                REQUEST_CODE_STORAGE_PERMISSION);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Android.App;
+using Android.OS;
+using Android.Views;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using AlveLia.Core.ViewModels.Main;
+using AlveLia.Core.ViewModels.Print;
+using AlveLia.Droid.Properties;
+using AlveLia.Droid.Views.Main;
+
+namespace AlveLia.Droid.Views.Print
+{
+    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.mainContainer, AddToBackStack = true)]
+    public class PrintCompleteFragment : BaseFragment<PrintCompleteViewModel>
+    {
+        protected override int FragmentLayoutId => Resource.Layout.activity_printcomplete;
+
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+            Activity.Title = ((MainContainerActivity)Activity).PrintModeDisplayTitle;
+
+            // Actionbarスタイルをセットする
+            SetActionBarStyle(false, false, ActionBarStyleType.BlueBack);
+        }
+    }
+}
