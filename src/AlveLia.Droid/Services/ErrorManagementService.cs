@@ -11,7 +11,6 @@ using AlveLia.Core.Messages;
 using AlveLia.Core.Services;
 using AlveLia.Core.ViewModels;
 using AlveLia.Core.ViewModels.Menu;
-using AlveLia.Droid.Views.Main.FragmentHandling.Menu;
 
 namespace AlveLia.Droid.Services
 {
@@ -79,7 +78,7 @@ namespace AlveLia.Droid.Services
             {
                 var mvxAndroidCurrentTopActivity = Mvx.IoCProvider?.Resolve<IMvxAndroidCurrentTopActivity>();
                 var fragmentManager = (mvxAndroidCurrentTopActivity.Activity as Views.Main.MainContainerActivity).SupportFragmentManager;
-                var cnt = fragmentManager.FindFragmentById(Resource.Id.content_frame);
+                var cnt = fragmentManager.FindFragmentById(Resource.Id.mainContainer);
                 return cnt;
             }
             catch

@@ -138,7 +138,7 @@ namespace AlveLia.Droid.Services
             if (activity != null)
             {
                 var fragmentManager = activity.SupportFragmentManager;
-                var cnt = fragmentManager.FindFragmentById(Resource.Id.content_frame);
+                var cnt = fragmentManager.FindFragmentById(Resource.Id.mainContainer);
                 Intent intent = new Intent(Intent.ActionOpenDocumentTree);
                 cnt.StartActivityForResult(intent, REQUEST_CODE_SELECT_DIR);
             }
@@ -151,7 +151,7 @@ namespace AlveLia.Droid.Services
             if (activity != null)
             {
                 var fragmentManager = activity.SupportFragmentManager;
-                var cnt = fragmentManager.FindFragmentById(Resource.Id.content_frame);
+                var cnt = fragmentManager.FindFragmentById(Resource.Id.mainContainer);
                 Intent intent = new Intent(Intent.ActionOpenDocument);
                 intent.SetType("application/pdf");
                 cnt.StartActivityForResult(intent, REQUEST_CODE_SELECT_FILE);

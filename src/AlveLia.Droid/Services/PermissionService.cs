@@ -6,8 +6,6 @@ using MvvmCross.Platforms.Android.Views.Fragments;
 using AlveLia.Core.Services;
 using AlveLia.Core.ViewModels.Base;
 using AlveLia.Droid.Views.Main;
-using AlveLia.Droid.Views.Main.FragmentHandling.Menu;
-using AlveLia.Droid.Views.Main.FragmentHandling.Setting;
 
 namespace AlveLia.Droid.Services
 {
@@ -18,7 +16,7 @@ namespace AlveLia.Droid.Services
         {
             var mvxAndroidCurrentTopActivity = Mvx.IoCProvider?.Resolve<IMvxAndroidCurrentTopActivity>();
             var fragmentManager = (mvxAndroidCurrentTopActivity.Activity as MainContainerActivity).SupportFragmentManager;
-            var cnt = fragmentManager.FindFragmentById(Resource.Id.content_frame);
+            var cnt = fragmentManager.FindFragmentById(Resource.Id.mainContainer);
 
             cnt.RequestPermissions(
                 new[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.ReadExternalStorage },

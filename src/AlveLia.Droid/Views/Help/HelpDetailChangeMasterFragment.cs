@@ -3,7 +3,6 @@ using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.DrawerLayout.Widget;
 using Android.Widget;
-using Com.Google.Android.Material.BottomNavigation;
 using FFImageLoading.Cross;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -20,7 +19,7 @@ namespace AlveLia.Droid.Views.Help
 {
     [MvxFragmentPresentation(
         typeof(MainContainerViewModel),
-        Resource.Id.content_frame,
+        Resource.Id.mainContainer,
         addToBackStack: true,
         popBackStackImmediateFlag: MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.Inclusive)]
     public class HelpDetailChangeMasterFragment : BaseFragment<HelpDetailChangeMasterViewModel>

@@ -3,9 +3,7 @@ using Android.OS;
 using Android.Views;
 using Android.Webkit;
 using AndroidX.AppCompat.Widget;
-using AlveLia.Core.Extensions;
 using AlveLia.Core.Models;
-using Com.Google.Android.Material.FloatingActionButton;
 using AlveLia.Core.ViewModels.Help;
 using AlveLia.Core.Properties;
 using MvvmCross;
@@ -16,7 +14,7 @@ namespace AlveLia.Droid.Views.Help
 {
     [MvxFragmentPresentation(
         typeof(MainContainerViewModel),
-        Resource.Id.content_frame,
+        Resource.Id.mainContainer,
         addToBackStack: true,
         popBackStackImmediateFlag: MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.Inclusive)]
     public class HtmlHelpFragment : BaseFragment<HtmlHelpViewModel>

@@ -8,7 +8,6 @@ using AlveLia.Core.ViewModels;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Droid.Views.Print;
 using static Android.Views.View;
-using static AlveLia.Core.Models.UdpCommunicator;
 
 namespace AlveLia.Droid.Views.Main
 {

@@ -332,7 +332,7 @@ namespace AlveLia.Droid.Views.Main
         private AndroidX.Fragment.App.Fragment GetCurrFragment()
         {
             var mng = this.SupportFragmentManager;
-            return mng.FindFragmentById(Resource.Id.ContentFrame1);
+            return mng.FindFragmentById(Resource.Id.mainContainer);
         }
 
         /// <summary>
@@ -576,7 +576,7 @@ namespace AlveLia.Droid.Views.Main
         // TitleのTextサイズを調整する
         private void SetTitleTextSize()
         {
-            var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.actionBar);
+            var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.mainToolbar);
             for (int i = 0; i < toolbar?.ChildCount; i++)
             {
                 View v = toolbar.GetChildAt(i);

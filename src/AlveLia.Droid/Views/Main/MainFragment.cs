@@ -14,8 +14,6 @@ using AlveLia.Core.ViewModels.Main;
 using AlveLia.Droid.Views.Print;
 using AlveLia.Core.Properties;
 using AlveLia.Core.Services;
-using static AlveLia.Core.Services.CheckFileService;
-using static AlveLia.Droid.Views.Helpers.Converter.ActionBarTitleConverter;
 using Android.Graphics;
 using AlveLia.Droid.Views.Menu;
 using AlveLia.Core.ViewModels.Menu;
@@ -24,7 +22,7 @@ using AndroidX.AppCompat.Widget;
 
 namespace AlveLia.Droid.Views.Main
 {
-    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.ContentFrame1, AddToBackStack = true, PopBackStackImmediateFlag = default(MvxPopBackStack))]
+    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.mainContainer, AddToBackStack = true, PopBackStackImmediateFlag = default(MvxPopBackStack))]
     public class MainFragment : BaseFragment<MainViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_main;

@@ -3,7 +3,6 @@ using Android.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Menu;
-using AlveLia.Droid.Properties;
 
 namespace AlveLia.Droid.Views.Menu
 {

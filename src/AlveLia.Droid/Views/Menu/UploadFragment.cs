@@ -10,14 +10,13 @@ using AlveLia.Core.ViewModels.Menu;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Droid.Views.Main;
 using static Android.Views.ViewGroup;
-using static AlveLia.Droid.Views.Helpers.Converter.ActionBarTitleConverter;
 using Android.Text;
 using MvvmCross.Binding.Bindings;
 using Java.IO;
 
 namespace AlveLia.Droid.Views.Menu
 {
-    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.ContentFrame1, AddToBackStack = true)]
+    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.mainContainer, AddToBackStack = true)]
     public class UploadFragment : BaseFragment<UploadViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_upload;

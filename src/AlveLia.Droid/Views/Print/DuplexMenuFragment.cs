@@ -9,7 +9,6 @@ using AlveLia.Core.Properties;
 using AlveLia.Core.ViewModels.Auth;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Print;
-using AlveLia.Droid.Properties;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Views.Print

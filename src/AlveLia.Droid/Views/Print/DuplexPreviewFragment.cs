@@ -6,7 +6,6 @@ using FFImageLoading.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Print;
-using AlveLia.Droid.Properties;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Views.Print

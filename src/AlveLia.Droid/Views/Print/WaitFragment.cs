@@ -9,7 +9,6 @@ using AlveLia.Core.ViewModels.Print;
 using AlveLia.Core.Models;
 using AlveLia.Core.Messages;
 using MvvmCross;
-using AlveLia.Droid.Properties;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Views.Print

@@ -4,7 +4,6 @@ using Android.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Print;
-using AlveLia.Droid.Properties;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Views.Print

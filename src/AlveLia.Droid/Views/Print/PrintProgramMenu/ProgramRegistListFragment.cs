@@ -4,7 +4,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.Models;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Print.PrintProgramMenu;
-using AlveLia.Droid.Properties;
 
 namespace AlveLia.Droid.Views.Print.PrintProgramMenu
 {

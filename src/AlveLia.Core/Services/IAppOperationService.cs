@@ -1,0 +1,12 @@
+namespace AlveLia.Core.Services
+{
+    /// <summary>
+    /// アプリケーション操作
+    /// </summary>
+    public interface IAppOperationService
+    {
+        void Exit();
+        string GetVersionName();
+        long GetVersionCode();
+    }
+}

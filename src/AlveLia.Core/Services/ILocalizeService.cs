@@ -1,0 +1,10 @@
+namespace AlveLia.Core.Services
+{
+    /// <summary>
+    /// 端末のロケール
+    /// </summary>
+    public interface ILocalizeService
+    {
+        string GetCurrentLocale();
+    }
+}

@@ -1,0 +1,10 @@
+namespace AlveLia.Core.Services
+{
+    /// <summary>
+    /// パーミッション要求
+    /// </summary>
+    public interface IPermissionService
+    {
+        void RequestStoragePermission();
+    }
+}
