@@ -19,7 +19,6 @@ using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using AlveLia.Core.Models;
 using AlveLia.Core.Services;
-using AlveLia.Core.ViewModels.Base;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Services

@@ -4,7 +4,6 @@ using MvvmCross;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using AlveLia.Core.Services;
-using AlveLia.Core.ViewModels.Base;
 using AlveLia.Droid.Views.Main;
 
 namespace AlveLia.Droid.Services

@@ -5,7 +5,6 @@ using AndroidX.DrawerLayout.Widget;
 using Android.Widget;
 using FFImageLoading.Cross;
 using MvvmCross.Binding.BindingContext;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Plugin.Messenger;
 using AlveLia.Core.Messages;
 using AlveLia.Core.Models;
@@ -35,7 +34,7 @@ namespace AlveLia.Droid.Views.Help
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            Activity.Title = Resources.TaStr0174;
+            Activity.Title = Core.Properties.Resources.TaStr0174;
             SetActionBarStyle(true, false, ActionBarStyleType.CloseIcon);
 
             var playImageView = view.FindViewById<MvxCachedImageView>(Resource.Id.imagePlayImage);

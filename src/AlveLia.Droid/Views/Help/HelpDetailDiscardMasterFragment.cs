@@ -4,7 +4,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.DrawerLayout.Widget;
 using FFImageLoading.Cross;
 using MvvmCross.Binding.BindingContext;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Plugin.Messenger;
 using AlveLia.Core.Messages;
 using AlveLia.Core.Models;
@@ -29,7 +28,7 @@ namespace AlveLia.Droid.Views.Help
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            Activity.Title = Resources.TaStr0176;
+            Activity.Title = Core.Properties.Resources.TaStr0176;
             SetActionBarStyle(true, false, ActionBarStyleType.CloseIcon);
         }
 

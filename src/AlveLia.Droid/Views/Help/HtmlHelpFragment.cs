@@ -24,7 +24,7 @@ namespace AlveLia.Droid.Views.Help
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            Activity.Title = Resources.TaStr0179;
+            Activity.Title = Core.Properties.Resources.TaStr0179;
             SetActionBarStyle(true, true, ActionBarStyleType.BlueBack);
 
             //webView設定
@@ -34,7 +34,7 @@ namespace AlveLia.Droid.Views.Help
             webView.Settings.JavaScriptEnabled = true;
 
             //表示させたいページのURLを開く
-            string url = Resources.FolderFAQ + Resources.FileFAQ;
+            string url = Core.Properties.Resources.FolderFAQ + Core.Properties.Resources.FileFAQ;
             webView.LoadUrl(url);
         }
         

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Widget;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
-using MvvmCross.Views;
 using AlveLia.Core.ViewModels;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Droid.Views.Print;

@@ -7,7 +7,6 @@ using Android.Widget;
 using Google.Android.Material.Navigation;
 using MvvmCross;
 using MvvmCross.Commands;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.Models;
 using AlveLia.Core.ViewModels.Main;

@@ -6,7 +6,6 @@ using FFImageLoading.Views;
 using MvvmCross.Commands;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AlveLia.Core.Properties;
-using AlveLia.Core.ViewModels.Auth;
 using AlveLia.Core.ViewModels.Main;
 using AlveLia.Core.ViewModels.Print;
 using AlveLia.Droid.Views.Main;
