@@ -240,7 +240,7 @@ public class Device
         {
             L($"{a.GetType().Name} \"{a.Title}\"" + (background ? " (in background)" : "") + (external != null ? " (behind " + external + ")" : ""));
             if (a.Bar is var t && t != null)
-                L($"toolbar \"{t.Title}\" bg {(t.Background as ColorDrawable)?.Color.ToString() ?? "none"} text {new Color(t.TitleView?.CurrentTextColor ?? 0)} nav {t.NavigationIcon?.Name ?? "none"}"
+                L($"toolbar \"{t.Title}\" bg {(t.Background as ColorDrawable)?.Color.ToString() ?? "none"} text {new Color(t.TitleView?.CurrentTextColor ?? 0)} size {t.TitleView?.TextSize} nav {t.NavigationIcon?.Name ?? "none"}"
                     + (t.NavigationIcon?.Filter != null ? " tinted" : "")
                     + " actions [" + Items(a.Options) + "]");
             if (a is FragmentActivity f && f.SupportFragmentManager.BackStackEntryCount is int n && n > 0)

@@ -48,7 +48,8 @@ public class TextView : View
 
     public void SetText(string text, BufferType type) => Text = text;
     public void SetTextColor(Color color) => this.color = color;
-    public void SetTextSize(ComplexUnitType unit, float size) { }
+    public float TextSize { get; private set; } = 14;
+    public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
     public void SetAllCaps(bool allCaps) { }
     public enum BufferType { Normal }
 }

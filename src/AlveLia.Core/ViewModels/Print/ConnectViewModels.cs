@@ -14,6 +14,11 @@ namespace AlveLia.Core.ViewModels.Print
         {
             if (started)
             {
+                // バックグラウンド中に許可されたアクセサリはここで接続する
+                if (!Get<IUsbService>().IsConnected() && Get<IUsbService>().Connect())
+                {
+                    Nav.Navigate<ReadyViewModel>();
+                }
                 return;
             }
             started = true;
