@@ -13,7 +13,7 @@ namespace AndroidX.Fragment.App;
 
 public class Fragment : Java.Lang.Object
 {
-    internal int L, Nest; // L: 0 none 1 created 2 view 3 resumed; Nest: back stack records holding it
+    internal int L, Nest, moves; // L: 0 none 1 created 2 view 3 resumed; Nest: back stack records holding it; moves: a newer move stops an older one
     public FragmentActivity Activity { get; internal set; }
     public Context Context => Activity;
     public View View { get; private set; }
@@ -37,7 +37,8 @@ public class Fragment : Java.Lang.Object
 
     internal void MoveTo(int target)
     {
-        while (L < target)
+        int move = ++moves;
+        while (L < target && move == moves)
             switch (++L)
             {
                 case 1: OnCreate(null); break;
@@ -50,7 +51,7 @@ public class Fragment : Java.Lang.Object
                     break;
                 case 3: OnResume(); break;
             }
-        while (L > target)
+        while (L > target && move == moves)
             switch (L--)
             {
                 case 3: OnPause(); break;
