@@ -190,6 +190,8 @@ namespace AlveLia.Tests
             Assert.Contains("popup:", s);
             Assert.EndsWith("HelpFragment > HelpDetailChangeMasterFragment", Stack(s));
             Assert.EndsWith("WaitFragment > ScanFragment", Stack(t.Do("tap btnAnnexClose", "error clear")));
+            // an error that changes under a detail screen: the clear goes back to the screen before the error
+            Assert.EndsWith("WaitFragment > ScanFragment", Stack(t.Do("error ink", "tap btnDetail", "error master", "error clear")));
         }
 
         [Fact]

@@ -31,6 +31,11 @@ namespace AlveLia.Core.GalsavoProtocol
         public static bool HasEndTag(byte[] bytes) => bytes.AsSpan().IndexOf("</Galsavo>"u8) >= 0;
 
         /// <summary>
+        /// 接続が切れた(表示中のエラー画面はない)
+        /// </summary>
+        public static void Disconnected() => shownErrorCode = null;
+
+        /// <summary>
         /// 状態取得(エラーが解除されたらエラー画面を閉じる)
         /// </summary>
         public static StatusCode GetStateSequence(out PrinterState state)

@@ -21,6 +21,7 @@ namespace AlveLia.Core.ViewModels.Main
             {
                 if (!m.IsConnected)
                 {
+                    GalsavoApi.Disconnected();
                     ShowConnectError();
                 }
             });

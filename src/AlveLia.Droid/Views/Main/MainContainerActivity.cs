@@ -39,6 +39,7 @@ namespace AlveLia.Droid.Views.Main
         public IMenu ActionBarMenu;  
         MvxSubscriptionToken _subscriptionBackToken;
         MvxSubscriptionToken _subscriptionPopBackStackToken;
+        MvxSubscriptionToken _subscriptionErrorCloseToken;
         protected override int ActivityLayoutId => Resource.Layout.activity_main_container;
         public DrawerLayout DrawerLayout { get; private set; }
         public MvxActionBarDrawerToggle DrawerToggle { get; private set; }
@@ -67,6 +68,12 @@ namespace AlveLia.Droid.Views.Main
                 }
                 int backCnt = this.GetCountToBackToFragment(name);
                 this.PopBackStack(backCnt);
+            });
+
+            // エラー解除はエラー前の画面まで戻る(上のヘルプ、詳細画面を閉じる)
+            _subscriptionErrorCloseToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().SubscribeOnMainThread<ErrorCloseMessage>((m) =>
+            {
+                SupportFragmentManager.PopBackStackImmediate(m.FragmentName, 0);
             });
         }
 
