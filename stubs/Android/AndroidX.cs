@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -124,8 +125,20 @@ namespace AndroidX.Core.Content
 
     public class FileProvider : Java.Lang.Object
     {
-        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) =>
-            Android.Net.Uri.Parse("content://" + authority + "/root" + file.AbsolutePath);
+        // the manifest's provider of that authority; its paths resource names the file by the longest root that holds it
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            XNamespace a = LayoutInflater.A;
+            var provider = XDocument.Load(System.IO.Path.Combine(Device.Current.Dir, "Properties", "AndroidManifest.xml")).Descendants("provider")
+                .FirstOrDefault(p => (string)p.Attribute(a + "authorities") == authority)
+                ?? throw new Java.Lang.IllegalArgumentException("Couldn't find meta-data for provider with authority " + authority);
+            var paths = (string)provider.Elements("meta-data").First(m => (string)m.Attribute(a + "name") == "android.support.FILE_PROVIDER_PATHS").Attribute(a + "resource");
+            var root = XDocument.Load(Device.Current.Res.FilePath(paths[1..])).Root.Elements("root-path")
+                .Select(e => (name: (string)e.Attribute("name"), path: System.IO.Path.GetFullPath((string)e.Attribute("path"), "/").TrimEnd('/') + "/"))
+                .Where(r => file.AbsolutePath.StartsWith(r.path)).OrderByDescending(r => r.path.Length).FirstOrDefault();
+            return root.name == null ? throw new Java.Lang.IllegalArgumentException("Failed to find configured root that contains " + file.AbsolutePath)
+                : Android.Net.Uri.Parse("content://" + authority + "/" + root.name + "/" + file.AbsolutePath[root.path.Length..]);
+        }
     }
 }
 

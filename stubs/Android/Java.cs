@@ -21,6 +21,7 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing) { }
     }
     public interface ICharSequence { }
+    public class IllegalArgumentException : Exception { public IllegalArgumentException(string message) : base(message) { } }
 }
 
 namespace Java.IO

@@ -217,7 +217,8 @@ namespace AlveLia.Droid
         }
         public partial class Xml
         {
-            public const int usb_accessory_filter = 0x7f050000;
+            public const int file_paths = 0x7f050000;
+            public const int usb_accessory_filter = 0x7f050001;
         }
     }
 }
