@@ -27,6 +27,7 @@ while ((line = Console.ReadLine()) != null)
             case "text": device.TapText(arg); break;
             case "touch": device.Touch((int)F(0), (int)F(1)); break;
             case "image": device.TouchImage(parts[0], F(1), F(2)); break;
+            case "zoom": device.Zoom(parts[0], F(1)); break;
             case "menu": device.PickMenuItem(arg); break;
             case "home": device.PickMenuItem("home"); break;
             case "nav": device.NavigationButton(); break;

@@ -143,6 +143,7 @@ public class Device
     public void TapText(string text) => Press(OnMain(() => Search(v => v is TextView t && t.Text == text)) ?? throw new InvalidOperationException("no visible text " + text));
     public void Touch(int x, int y) => Act(() => TopActivity.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0)));
     public void TouchImage(string idName, float x, float y) => Act(() => ((PhotoView)Need(idName)).Tap(x, y));
+    public void Zoom(string idName, float scale) => Act(() => ((PhotoView)Need(idName)).Pinch(scale));
     public void Type(string text) => Act(() => ((EditText)Focus ?? throw new InvalidOperationException("no focused field")).Text = text);
     public void AnswerUsbPrompt(bool grant) => Act(() => AnswerUsb(grant));
     public void AttachPrinter(string manufacturer, string model, Func<Stream> open) => Act(() => Accessory = new UsbAccessory(manufacturer, model, open));
@@ -163,7 +164,8 @@ public class Device
             TopActivity.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (b.Left + b.Right) / 2, (b.Top + b.Bottom) / 2, 0));
         if (!v.Enabled) return;
         if (v is EditText) v.RequestFocus();
-        v.PerformClick();
+        // the touch goes to the nearest view that handles clicks
+        for (var c = v; c != null && !c.PerformClick() && c is not CompoundButton; c = c.Parent) { }
     });
 
     public void PickMenuItem(string idName) => Act(() =>
@@ -274,7 +276,7 @@ public class Device
         {
             CompoundButton c => (c.Text == "" ? "" : $"\"{c.Text}\" ") + (c.Checked ? "[x]" : "[ ]"),
             TextView t when t.Text != "" => "\"" + t.Text.Replace("\n", "\\n") + "\"",
-            ImageView when img != null => $"image {img.Name} {img.IntrinsicWidth}x{img.IntrinsicHeight}".Replace("  ", " "),
+            ImageView i when img != null => $"image {img.Name} {img.IntrinsicWidth}x{img.IntrinsicHeight}".Replace("  ", " ") + (i.ImageMatrix.M.ScaleX != 1 ? $" zoom {i.ImageMatrix.M.ScaleX}" : ""),
             WebView w => w.Url,
             NavigationView n => "[" + Items(n.Menu) + "]",
             _ => null

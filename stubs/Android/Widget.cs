@@ -91,8 +91,8 @@ public class ImageView : View
     public ImageView(Context c, IAttributeSet a = null) : base(c, a) { }
     public Drawable Drawable { get; private set; }
     public Matrix ImageMatrix { get; set; } = new Matrix();
-    public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new BitmapDrawable(bm);
-    public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
+    public void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(bm));
+    public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
     public void SetImageResource(int resId) => Drawable = Context.GetDrawable(resId);
 }
 

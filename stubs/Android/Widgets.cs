@@ -203,10 +203,19 @@ namespace ImageViews.Photo
         public PhotoView(Context c, IAttributeSet a = null) : base(c, a) { }
         public event EventHandler<PhotoTapEventArgs> PhotoTap;
         public event EventHandler<ScaleChangedEventArgs> ScaleChange;
-        public float Scale { get; set; } = 1;
-        public Matrix DisplayMatrix { get; set; } = new Matrix();
-        public Matrix SuppMatrix { get; set; } = new Matrix();
+        // the zoom is the supplementary matrix: handed out as copies, a display matrix replaces it, a new image resets it
+        Matrix supp = new Matrix();
+        public float Scale => supp.M.ScaleX;
+        public Matrix DisplayMatrix { get => new Matrix { M = supp.M }; set { supp = new Matrix { M = value.M }; ImageMatrix = new Matrix { M = value.M }; } }
+        public Matrix SuppMatrix => new Matrix { M = supp.M };
+        public override void SetImageDrawable(Drawable drawable) { base.SetImageDrawable(drawable); DisplayMatrix = new Matrix(); }
         internal void Tap(float x, float y) => PhotoTap?.Invoke(this, new PhotoTapEventArgs(this, x, y));
+        internal void Pinch(float scale)
+        {
+            float from = Scale;
+            DisplayMatrix = new Matrix { M = SkiaSharp.SKMatrix.CreateScale(scale, scale) };
+            ScaleChange?.Invoke(this, new ScaleChangedEventArgs { ScaleFactor = scale / from });
+        }
     }
 }
 

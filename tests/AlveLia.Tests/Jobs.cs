@@ -165,9 +165,10 @@ namespace AlveLia.Tests
             Assert.EndsWith("WaitFragment > ScanFragment", Stack(t.Do("tap btnDigitize", "tap btnScan", "nav")));
             var s = t.Do("tap btnScan", "image pvDigitize 0.05 0.05");
             Assert.Contains("btnMultiPoint \"Polygon\" disabled", s);
-            s = t.Do("image pvDigitize 0.3 0.3", "tap llAreaFix");
+            s = t.Do("image pvDigitize 0.3 0.3", "text Fix area");
             Assert.Contains("btnUndo \"Undo\" disabled", s);
             Assert.Equal(new[] { Red, SKColors.Black }, t.Pixels("pvDigitize", (0.2, 0.2), (0.4, 0.1)));
+            Assert.Contains("PhotoView#pvDigitize image 297x416 zoom 2\n", t.Do("zoom pvDigitize 2", "tap btnMultiPoint", "tap btnTwoPoint"));
             Assert.Contains("snackbar_text \"Area deleted.\"", t.Do("tap btnDelete", "image pvDigitize 0.2 0.2"));
             t.Do("tap snackbar_action", "tap btnViewMode");
             Assert.Equal(new[] { Red }, t.Pixels("pvDigitize", (0.2, 0.2)));
