@@ -76,8 +76,8 @@ namespace AndroidX.AppCompat.App
             }
             Context C => d.Context;
             Builder Add(View v) { root.AddView(v); return this; }
-            public Builder SetTitle(string title) => title == null ? this : Add(new TextView(C) { Text = title, Nm = "alertTitle" });
-            public Builder SetMessage(string message) => Add(new TextView(C) { Text = message, Nm = "message" });
+            public Builder SetTitle(string title) => title == null ? this : Add(new TextView(C) { Text = title, Name = "alertTitle" });
+            public Builder SetMessage(string message) => Add(new TextView(C) { Text = message, Name = "message" });
             public Builder SetView(View view) => Add(view);
             public Builder SetCancelable(bool cancelable) { d.Cancelable = cancelable; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Btn(text, handler, "positive", -1);
@@ -93,7 +93,7 @@ namespace AndroidX.AppCompat.App
 
             Builder Btn(string text, EventHandler<DialogClickEventArgs> handler, string name, int which)
             {
-                var b = new Button(C) { Text = text, Nm = name };
+                var b = new Button(C) { Text = text, Name = name };
                 b.Click += (s, e) => { handler?.Invoke(d, new DialogClickEventArgs(which)); d.Dismiss(); };
                 buttons.AddView(b);
                 return this;

@@ -185,15 +185,15 @@ public class Notification : Java.Lang.Object
 
 public class NotificationManager : Java.Lang.Object
 {
-    static Device D => Device.Current;
-    public NotificationChannel GetNotificationChannel(string channelId) => D.Channels.GetValueOrDefault(channelId);
-    public void CreateNotificationChannel(NotificationChannel channel) => D.Channels[channel.Id] = channel;
+    static Device Device => Device.Current;
+    public NotificationChannel GetNotificationChannel(string channelId) => Device.Channels.GetValueOrDefault(channelId);
+    public void CreateNotificationChannel(NotificationChannel channel) => Device.Channels[channel.Id] = channel;
     // no channel, no notification (API 26+)
     public void Notify(string tag, int id, Notification notification)
     {
-        if (!D.Channels.ContainsKey(notification.Channel)) return;
-        D.Notes[tag + "/" + id] = notification.ToString();
-        D.Notifications.Add(notification.ToString());
+        if (!Device.Channels.ContainsKey(notification.Channel)) return;
+        Device.Notes[tag + "/" + id] = notification.ToString();
+        Device.Notifications.Add(notification.ToString());
     }
-    public void Cancel(string tag, int id) => D.Notes.Remove(tag + "/" + id);
+    public void Cancel(string tag, int id) => Device.Notes.Remove(tag + "/" + id);
 }

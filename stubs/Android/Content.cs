@@ -20,23 +20,23 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string UsbService = "usb", PowerService = "power", InputMethodService = "input_method", NotificationService = "notification";
-        static Device D => Device.Current;
-        public string PackageName => D.Package;
-        public Resources Resources => D.Res;
+        static Device Device => Device.Current;
+        public string PackageName => Device.Package;
+        public Resources Resources => Device.Res;
         public AssetManager Assets => new AssetManager();
         public ContentResolver ContentResolver => new ContentResolver();
         public PackageManager PackageManager => new PackageManager();
         public Looper MainLooper => Looper.MainLooper;
         public Context ApplicationContext => Android.App.Application.Context;
-        public Java.IO.File CacheDir => new Java.IO.File(D.CacheDir);
-        public Java.IO.File[] GetExternalFilesDirs(string type) => D.FilesDirs.Select(p => new Java.IO.File(p)).ToArray();
+        public Java.IO.File CacheDir => new Java.IO.File(Device.CacheDir);
+        public Java.IO.File[] GetExternalFilesDirs(string type) => Device.FilesDirs.Select(p => new Java.IO.File(p)).ToArray();
         public string GetString(int id) => Resources.GetString(id);
         public int GetColor(int id) => Resources.GetColor(id);
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id);
-        public object GetSystemService(string name) => D.Service(name);
-        public virtual void StartActivity(Intent intent) => D.Start(intent, null, -1);
-        public Intent RegisterReceiver(BroadcastReceiver r, IntentFilter f) { D.Receivers.Add((r, f)); return null; }
-        public void UnregisterReceiver(BroadcastReceiver r) => D.Receivers.RemoveAll(e => e.r == r);
+        public object GetSystemService(string name) => Device.Service(name);
+        public virtual void StartActivity(Intent intent) => Device.Start(intent, null, -1);
+        public Intent RegisterReceiver(BroadcastReceiver r, IntentFilter f) { Device.Receivers.Add((r, f)); return null; }
+        public void UnregisterReceiver(BroadcastReceiver r) => Device.Receivers.RemoveAll(e => e.r == r);
     }
 
     [Flags]

@@ -286,7 +286,7 @@ public class Device
             s.AppendLine(new string(' ', 2 * d) + v.GetType().Name + (name != null ? "#" + name : "") + (line != null ? " " + line : "")
                 + (v.Enabled ? "" : " disabled") + (v.IsFocused ? " focused" : ""));
         if (v is ViewGroup g)
-            foreach (var k in g.Kids) Tree(s, k, show ? d + 1 : d);
+            foreach (var k in g.Children) Tree(s, k, show ? d + 1 : d);
     }
 
     // ---- for the stand-ins ----
@@ -302,8 +302,8 @@ public class Device
         _ => null
     };
 
-    string Name(View v) => v.Nm ?? (v.Id != 0 ? Res.Name(v.Id) : null);
-    static IEnumerable<View> Walk(View v) => v is ViewGroup g ? g.Kids.ToList().SelectMany(Walk).Prepend(v) : new[] { v };
+    string Name(View v) => v.Name ?? (v.Id != 0 ? Res.Name(v.Id) : null);
+    static IEnumerable<View> Walk(View v) => v is ViewGroup g ? g.Children.ToList().SelectMany(Walk).Prepend(v) : new[] { v };
 
     // a dialog keeps touches from the activity below
     View Search(Func<View, bool> match)

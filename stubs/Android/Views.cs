@@ -53,40 +53,40 @@ public class View : Java.Lang.Object
     public void GetWindowVisibleDisplayFrame(Rect r) => r.Set(0, 0, Device.W, Device.H);
 
     // naive layout: screen rectangles computed on demand
-    internal int LW = -1, LH = -2;
+    internal int LayoutWidth = -1, LayoutHeight = -2;
     internal float Weight;
-    internal string Gravity, Nm;
+    internal string Gravity, Name;
     internal Rect RootRect;
     internal Rect Box => Parent == null ? RootRect ?? new Rect(0, 0, Device.W, Device.H) : Parent.ChildBox(this);
-    internal int Measure() => LH >= 0 ? LH : Content();
+    internal int Measure() => LayoutHeight >= 0 ? LayoutHeight : Content();
     internal virtual int Content() => 48;
 }
 
 public class ViewGroup : View
 {
     public ViewGroup(Context c, IAttributeSet a = null) : base(c, a) { }
-    internal readonly List<View> Kids = new();
-    public int ChildCount => Kids.Count;
-    public View GetChildAt(int index) => index < Kids.Count ? Kids[index] : null;
-    public void AddView(View child) { Kids.Add(child); child.Parent = this; }
-    public void RemoveView(View child) { Kids.Remove(child); child.Parent = null; }
-    public void RemoveAllViews() { foreach (var k in Kids.ToList()) RemoveView(k); }
+    internal readonly List<View> Children = new();
+    public int ChildCount => Children.Count;
+    public View GetChildAt(int index) => index < Children.Count ? Children[index] : null;
+    public void AddView(View child) { Children.Add(child); child.Parent = this; }
+    public void RemoveView(View child) { Children.Remove(child); child.Parent = null; }
+    public void RemoveAllViews() { foreach (var k in Children.ToList()) RemoveView(k); }
 
     public override View FindViewById(int id)
     {
         if (Id == id) return this;
-        foreach (var k in Kids)
+        foreach (var k in Children)
             if (k.FindViewById(id) is View v) return v;
         return null;
     }
 
-    internal IEnumerable<View> Visible => Kids.Where(k => k.Visibility != ViewStates.Gone);
+    internal IEnumerable<View> Visible => Children.Where(k => k.Visibility != ViewStates.Gone);
     internal virtual bool Shows(View child) => true;
     internal override int Content() => Visible.Select(k => k.Measure()).DefaultIfEmpty().Max();
     internal virtual Rect ChildBox(View c)
     {
         var r = Box;
-        return new Rect(r.Left, r.Top, r.Right, c.LH == -1 ? r.Bottom : r.Top + c.Measure());
+        return new Rect(r.Left, r.Top, r.Right, c.LayoutHeight == -1 ? r.Bottom : r.Top + c.Measure());
     }
 
     public class LayoutParams : Java.Lang.Object
@@ -183,7 +183,7 @@ public class LayoutInflater : Java.Lang.Object
         var x = Device.Current.Res.Xml("layout", resource);
         if (x.Name.LocalName == "merge")
         {
-            Kids(x, root);
+            Children(x, root);
             return root;
         }
         var v = Build(x);
@@ -204,8 +204,8 @@ public class LayoutInflater : Java.Lang.Object
             : (View)(t.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) is ConstructorInfo c
                 ? c.Invoke(new object[] { ctx, a }) : Activator.CreateInstance(t, ctx));
         if (S("id") is string id) v.Id = res.Id("id", id.Split('/')[1]);
-        if (S("layout_width") is string w) v.LW = Size(w);
-        if (S("layout_height") is string h) v.LH = Size(h);
+        if (S("layout_width") is string w) v.LayoutWidth = Size(w);
+        if (S("layout_height") is string h) v.LayoutHeight = Size(h);
         if (S("layout_weight") is string wt) v.Weight = float.Parse(wt);
         if (S("layout_gravity") is string g) v.Gravity = g;
         if (include) return v;
@@ -221,7 +221,7 @@ public class LayoutInflater : Java.Lang.Object
         if (v is ImageView iv && S("src") is string src) iv.SetImageDrawable(res.DrawableOf(src));
         if (v is LinearLayout ll && S("orientation") is string o) ll.Orientation = o == "vertical" ? Orientation.Vertical : Orientation.Horizontal;
         if (v is NavigationView nv && a.GetAttributeValue(Auto, "menu") is string m) new MenuInflater().Inflate(res.Id("menu", m.Split('/')[1]), nv.Menu);
-        if (v is ViewGroup vg) Kids(e, vg);
+        if (v is ViewGroup vg) Children(e, vg);
         ViewCreated?.Invoke(v, a);
         return v;
     }
@@ -229,10 +229,10 @@ public class LayoutInflater : Java.Lang.Object
     static XElement Layout(XElement include) => Device.Current.Res.Xml("layout", Device.Current.Res.Id("layout", ((string)include.Attribute("layout")).Split('/')[1]));
 
     // an included <merge> puts its children into the parent
-    void Kids(XElement e, ViewGroup g)
+    void Children(XElement e, ViewGroup g)
     {
         foreach (var k in e.Elements().Where(k => k.Name.LocalName != "requestFocus"))
-            if (k.Name.LocalName == "include" && Layout(k).Name.LocalName == "merge") Kids(Layout(k), g);
+            if (k.Name.LocalName == "include" && Layout(k).Name.LocalName == "merge") Children(Layout(k), g);
             else g.AddView(Build(k));
     }
 

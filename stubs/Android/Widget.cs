@@ -117,7 +117,7 @@ public class LinearLayout : ViewGroup
     {
         var r = Box;
         var ks = Visible.ToList();
-        float Fixed(View k) => k.Weight > 0 ? -1 : V ? (k.LH >= 0 ? k.LH : k.LH == -2 ? k.Measure() : -1) : k.LW >= 0 ? k.LW : -1;
+        float Fixed(View k) => k.Weight > 0 ? -1 : V ? (k.LayoutHeight >= 0 ? k.LayoutHeight : k.LayoutHeight == -2 ? k.Measure() : -1) : k.LayoutWidth >= 0 ? k.LayoutWidth : -1;
         float share = ks.Where(k => Fixed(k) < 0).Sum(k => k.Weight > 0 ? k.Weight : 1);
         float rest = (V ? r.Height() : r.Width()) - ks.Sum(k => Math.Max(0, Fixed(k)));
         float pos = V ? r.Top : r.Left;
@@ -168,12 +168,12 @@ public class ListView : LinearLayout
     public ListView(Context c, IAttributeSet a = null) : base(c, a) { Orientation = Orientation.Vertical; }
     public int CheckedItemPosition
     {
-        get => Kids.FindIndex(k => ((RadioButton)k).Checked);
-        set { for (int i = 0; i < Kids.Count; i++) ((RadioButton)Kids[i]).Checked = i == value; }
+        get => Children.FindIndex(k => ((RadioButton)k).Checked);
+        set { for (int i = 0; i < Children.Count; i++) ((RadioButton)Children[i]).Checked = i == value; }
     }
     internal void Add(string item)
     {
-        int i = Kids.Count;
+        int i = Children.Count;
         var rb = new RadioButton(Context) { Text = item };
         rb.Click += (s, e) => { CheckedItemPosition = i; OnChoose?.Invoke(Owner, new DialogClickEventArgs(i)); };
         AddView(rb);

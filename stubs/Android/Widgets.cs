@@ -113,7 +113,7 @@ namespace AndroidX.DrawerLayout.Widget
         public DrawerLayout(Context c, IAttributeSet a = null) : base(c, a) { }
         readonly List<IDrawerListener> listeners = new();
         bool open;
-        internal View Drawer => Kids.Find(k => k.Gravity != null && (k.Gravity.Contains("start") || k.Gravity.Contains("left")));
+        internal View Drawer => Children.Find(k => k.Gravity != null && (k.Gravity.Contains("start") || k.Gravity.Contains("left")));
         public bool IsDrawerOpen(int gravity) => open;
         public void AddDrawerListener(IDrawerListener listener) => listeners.Add(listener);
         public void OpenDrawer(int gravity) { if (open) return; open = true; foreach (var l in listeners) l.OnDrawerOpened(Drawer); }
@@ -168,8 +168,8 @@ namespace Google.Android.Material.Snackbar
         {
             Duration = duration;
             var l = new LinearLayout(anchor.Context);
-            l.AddView(new TextView(anchor.Context) { Id = Material.Resource.Id.snackbar_text, Nm = "snackbar_text", Text = text });
-            l.AddView(action = new Button(anchor.Context) { Id = Material.Resource.Id.snackbar_action, Nm = "snackbar_action", Visibility = ViewStates.Gone });
+            l.AddView(new TextView(anchor.Context) { Id = Material.Resource.Id.snackbar_text, Name = "snackbar_text", Text = text });
+            l.AddView(action = new Button(anchor.Context) { Id = Material.Resource.Id.snackbar_action, Name = "snackbar_action", Visibility = ViewStates.Gone });
             View = l;
         }
         public View View { get; }

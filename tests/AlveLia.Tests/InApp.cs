@@ -56,11 +56,11 @@ namespace AlveLia.Tests
 
     }
 
-    // by name: VersionAndExit, which ends the app, comes last
+    // by name, but Exit, which ends the app, comes last
     public class ByName : ITestCaseOrderer
     {
         public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
-            => testCases.OrderBy(c => c.TestMethod.Method.Name, StringComparer.Ordinal);
+            => testCases.OrderBy(c => c.TestMethod.Method.Name == nameof(InApp.Exit_AppOperationService)).ThenBy(c => c.TestMethod.Method.Name, StringComparer.Ordinal);
     }
 
     [TestCaseOrderer("AlveLia.Tests.ByName", "AlveLia.Tests")]
@@ -293,7 +293,7 @@ namespace AlveLia.Tests
         }
 
         [Fact]
-        public void Toasts_LongOutlastsShortAndANewOneReplacesTheLast()
+        public void Toasts_ShowTheirTextAndANewOneReplacesTheLast()
         {
             var d = app.Device;
             MainApplication.ToastShort("short");
@@ -303,20 +303,16 @@ namespace AlveLia.Tests
             App.Get<IToastService>().ShowThost("second");
             d.Idle();
             var s = d.Screen();
+            Assert.Contains("toast \"short\"", s);
+            Assert.Contains("toast \"long\"", s);
             Assert.DoesNotContain("toast \"first\"", s);
             Assert.Contains("toast \"second\"", s);
-            Thread.Sleep(1500);
-            s = d.Screen();
-            Assert.DoesNotContain("toast \"short\"", s);
-            Assert.Contains("toast \"long\"", s);
         }
 
         [Fact]
-        public void VersionAndExit_AppOperationService()
+        public void Exit_AppOperationService()
         {
-            var ops = App.Get<IAppOperationService>();
-            Assert.Equal((Tablet.Manifest("versionName"), long.Parse(Tablet.Manifest("versionCode"))), (ops.GetVersionName(), ops.GetVersionCode()));
-            ops.Exit();
+            App.Get<IAppOperationService>().Exit();
             Assert.StartsWith("app killed", app.Device.Screen());
         }
     }

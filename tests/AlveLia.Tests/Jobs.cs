@@ -1,4 +1,4 @@
-// The jobs of DESIGN.md, each driven through the start as a person would, on a fresh tablet.
+// The jobs the README's start offers, each driven through the start as a person would, on a fresh tablet.
 using System;
 using System.IO;
 using System.Linq;
