@@ -204,10 +204,10 @@ namespace ImageViews.Photo
         public event EventHandler<PhotoTapEventArgs> PhotoTap;
         public event EventHandler<ScaleChangedEventArgs> ScaleChange;
         // the zoom is the supplementary matrix: handed out as copies, a display matrix replaces it, a new image resets it
-        Matrix supp = new Matrix();
-        public float Scale => supp.M.ScaleX;
-        public Matrix DisplayMatrix { get => new Matrix { M = supp.M }; set { supp = new Matrix { M = value.M }; ImageMatrix = new Matrix { M = value.M }; } }
-        public Matrix SuppMatrix => new Matrix { M = supp.M };
+        SkiaSharp.SKMatrix supp = SkiaSharp.SKMatrix.Identity;
+        public float Scale => supp.ScaleX;
+        public Matrix DisplayMatrix { get => new Matrix { M = supp }; set { supp = value.M; ImageMatrix = new Matrix { M = supp }; } }
+        public Matrix SuppMatrix => new Matrix { M = supp };
         public override void SetImageDrawable(Drawable drawable) { base.SetImageDrawable(drawable); DisplayMatrix = new Matrix(); }
         internal void Tap(float x, float y) => PhotoTap?.Invoke(this, new PhotoTapEventArgs(this, x, y));
         internal void Pinch(float scale)
