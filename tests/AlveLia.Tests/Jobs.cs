@@ -242,14 +242,15 @@ namespace AlveLia.Tests
             var s = t.Do("tap btnScanPrint", "error jam");
             Assert.EndsWith("HelpFragment", Stack(s));
             Assert.DoesNotContain("notification", s);
-            Assert.Contains("wake lock UserAppLockTag", t.Do("error clear", "background"));
+            Assert.Contains("wake lock UserAppLockTag", t.Do("error clear", "tap btnScan", "background"));
             s = t.Do("error ink");
             Assert.Contains("notification インク切れ: インクがなくなりました。インクを交換してください。", s);
-            Assert.EndsWith("ScanFragment", Stack(s));
+            Assert.EndsWith("PreviewFragment", Stack(s));
             s = t.Do("foreground");
             Assert.DoesNotContain("notification", s);
             Assert.DoesNotContain("wake lock", s);
-            Assert.EndsWith("ScanFragment > HelpFragment", Stack(s));
+            Assert.EndsWith("PreviewFragment > HelpFragment", Stack(s));
+            Assert.EndsWith("ScanFragment > PreviewFragment", Stack(t.Do("error clear")));
         }
     }
 }

@@ -63,14 +63,7 @@ namespace AlveLia.Core.ViewModels.Main
             {
                 return;
             }
-            if (Get<IErrorManagementService>().IsHelpFragment())
-            {
-                Messenger.Publish(new ErrorUpdateMessage(s.Error));
-            }
-            else
-            {
-                Nav.Navigate<HelpViewModel, ErrorInfo>(s.Error);
-            }
+            Get<IErrorManagementService>().ShowErrorDisplay(s.Error);
         }
 
         void GoHome() => Nav.Navigate<MainViewModel>();
