@@ -169,7 +169,9 @@ namespace AlveLia.Tests
             Assert.Contains("btnUndo \"Undo\" disabled", s);
             Assert.Equal(new[] { Red, SKColors.Black }, t.Pixels("pvDigitize", (0.2, 0.2), (0.4, 0.1)));
             Assert.Contains("PhotoView#pvDigitize image 297x416 zoom 2\n", t.Do("zoom pvDigitize 2", "tap btnMultiPoint", "tap btnTwoPoint"));
-            Assert.Contains("snackbar_text \"Area deleted.\"", t.Do("tap btnDelete", "image pvDigitize 0.2 0.2"));
+            s = t.Do("tap btnDelete", "image pvDigitize 0.2 0.2");
+            Assert.Contains("snackbar_text \"Area deleted.\"", s);
+            Assert.Contains("PhotoView#pvDigitize image 297x416 zoom 2\n", s);
             t.Do("tap snackbar_action", "tap btnViewMode");
             Assert.Equal(new[] { Red }, t.Pixels("pvDigitize", (0.2, 0.2)));
             t.Do("tap btnNext", "tap btnPrint");

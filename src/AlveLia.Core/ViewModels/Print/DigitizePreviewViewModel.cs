@@ -84,9 +84,9 @@ namespace AlveLia.Core.ViewModels.Print
             On<DigitizerDeleteCompleteToViewModelMessage>(m =>
             {
                 Get<IToastService>().ShowSnackbarAction(Resources.AreaDeleted, Resources.Undo, new DigitizerDeleteUndoMessage(this));
-                Refresh(false);
+                Refresh();
             });
-            On<DigitizerDeleteUndoMessage>(m => Refresh(false));
+            On<DigitizerDeleteUndoMessage>(m => Refresh());
             On<DigitizerBitmapMessage>(m => Setting.DigitizeMask = m.Pixels);
             Messenger.Publish(new DigitizerInitializeMessage(this));
             Mode = DigitizerMode.TwoPoint;
@@ -97,26 +97,26 @@ namespace AlveLia.Core.ViewModels.Print
         // 拡大状態を保ってモードを変える
         void ChangeMode(DigitizerMode mode)
         {
-            Messenger.Publish(new DigitizerScaleSaveMessage(this));
             Mode = mode;
             Messenger.Publish(new DigitizerModeMessage(this, mode));
-            Refresh(true);
+            Refresh();
         }
 
         void PublishAndRefresh<T>(T message) where T : MvvmCross.Plugin.Messenger.MvxMessage
         {
             Messenger.Publish(message);
-            Refresh(false);
+            Refresh();
         }
 
-        // コンバーターが処理したあとに画像を作り直させる
-        void Refresh(bool restoreScale) => Task.Run(() =>
+        // コンバーターが処理したあとに拡大状態を保って画像を作り直させる
+        void Refresh()
         {
-            RaisePropertyChanged(nameof(Data));
-            if (restoreScale)
+            Messenger.Publish(new DigitizerScaleSaveMessage(this));
+            Task.Run(() =>
             {
+                RaisePropertyChanged(nameof(Data));
                 Messenger.Publish(new DigitizerScaleChangeMessage(this));
-            }
-        });
+            });
+        }
     }
 }
