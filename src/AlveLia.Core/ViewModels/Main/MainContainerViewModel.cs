@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using AlveLia.Core.GalsavoProtocol;
 using AlveLia.Core.Messages;
-using AlveLia.Core.Models;
 using AlveLia.Core.Properties;
 using AlveLia.Core.Services;
 using AlveLia.Core.ViewModels.Menu;
