@@ -70,7 +70,7 @@ namespace AlveLia.Tests
 
         public InApp(App app) => this.app = app;
 
-        // a link that hands over one chunk a read, then ends
+        // a link that hands over one chunk a read, then ends, and takes no writes
         sealed class Chunks : MemoryStream
         {
             readonly Queue<byte[]> chunks;
@@ -85,7 +85,7 @@ namespace AlveLia.Tests
                 c.CopyTo(buffer, offset);
                 return c.Length;
             }
-            public override void Write(byte[] buffer, int offset, int count) { }
+            public override void Write(byte[] buffer, int offset, int count) => throw new IOException("cable pulled");
         }
 
         static object Convert(string converter, object value, object parameter = null)
@@ -126,6 +126,7 @@ namespace AlveLia.Tests
             var ctx = app.Device.TopActivity;
             Assert.Equal(new object[] { ViewStates.Invisible, ViewStates.Visible, ViewStates.Gone },
                 new[] { MvxVisibility.Hidden, MvxVisibility.Visible, MvxVisibility.Collapsed }.Select(v => Convert("ValueToVisibility", v)));
+            Assert.Null(Convert("StringToSpannableString", null));
             var ovals = new[] { (null, "1"), (null, "2"), (new object[] { "a" }, "a"), (new object[] { "a" }, "b") };
             Assert.Equal(new[] { "oval_blue", "oval_gray", "oval_blue", "oval_gray" }, ovals.Select(o => ((Drawable)Convert("Background", o.Item1, o.Item2)).Name));
             var text = new Android.Graphics.Color(ctx.GetColor(Resource.Color.PrientText));
@@ -148,6 +149,8 @@ namespace AlveLia.Tests
                 Assert.Equal(("btn_base_30_l_blue", -1), (cell.Background.Name, cell.CurrentTextColor));
                 registry.CreateBinding(cell, "CustomTextView").SetValue(ProgramCell.CellState.Disabled);
                 Assert.Equal(0.3f, cell.Alpha);
+                registry.CreateBinding(cell, "CustomTextView").SetValue(ProgramCell.CellState.NotSelected);
+                Assert.Equal(1f, cell.Alpha);
                 var layout = new LinearLayout(ctx);
                 registry.CreateBinding(layout, "CustomBackground").SetValue(ButtonColor.white);
                 Assert.Equal("buttonBase_5", layout.Background.Name);
@@ -180,6 +183,7 @@ namespace AlveLia.Tests
             Assert.Equal("<Galsavo><Status>Success</Status></Galsavo>", Encoding.UTF8.GetString(usb.ReceivePacket()));
             Assert.Equal(4, usb.ReceiveData(4, out var data));
             Assert.Equal("abcdefgh", Encoding.UTF8.GetString(data) + Encoding.UTF8.GetString(await usb.ReceiveDataAsync(4)));
+            await Assert.ThrowsAsync<IOException>(() => usb.SendPacketAsync("<Galsavo/>"));
             d.DetachPrinter();
             d.AnswerDialog("btnOk");
             app.Connect();
@@ -222,6 +226,35 @@ namespace AlveLia.Tests
                 Assert.Contains("snackbar_text \"" + Resources.TaStr0197 + "\"", d.Screen());
             });
             Assert.Equal(new[] { Resources.TaStr0195, Resources.TaStr0196, Resources.TaStr0691, Resources.TaStr0197 }, errors);
+            d.PickMenuItem("home");
+            d.AnswerDialog("OK");
+        }
+
+        [Fact]
+        public void DigitizerPreview_KeepsZoomOnceAnEarlierPreviewIsCollectedAndItsImageOnARequest()
+        {
+            var d = app.Device;
+            app.Printer.LoadOriginal(Tablet.Original("colours"));
+            d.Tap("btnDigitize");
+            d.Tap("btnScan");
+            d.PickMenuItem("home");
+            d.AnswerDialog("OK");
+            d.Tap("btnDigitize");
+            d.Tap("btnScan");
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            var photo = (PhotoView)d.Find("pvDigitize");
+            d.OnMain(() =>
+            {
+                photo.Pinch(2);
+                photo.Tap(0.1f, 0.1f);
+            });
+            d.Idle();
+            Assert.Equal(2, photo.Scale);
+            // as Next asks for the mask
+            var shown = ((BitmapDrawable)photo.Drawable).Bitmap;
+            d.OnMain(() => App.Get<IMvxMessenger>().Publish(new DigitizerRequestBitmapMessage(this, ScanPrintSetting.Current.Front.Size)));
+            Assert.False(shown.IsRecycled);
             d.PickMenuItem("home");
             d.AnswerDialog("OK");
         }

@@ -81,7 +81,7 @@ namespace AlveLia.Core.ViewModels
             {
                 token.Dispose();
                 action(m);
-            });
+            }, MvxReference.Strong);
         }
 
         /// <summary>

@@ -684,8 +684,11 @@ namespace AlveLia.Droid.Converters
             {
                 paint.Reset();
                 paint.Dispose();
-                bitmap.Recycle();
-                bitmap.Dispose();
+                if (bitmap != _digitizerBitmap)
+                {
+                    bitmap.Recycle();
+                    bitmap.Dispose();
+                }
                 canvas.Dispose();
             }
             return bitmap1;

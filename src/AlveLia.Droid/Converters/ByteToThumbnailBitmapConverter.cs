@@ -95,6 +95,7 @@ namespace AlveLia.Droid.Converters
                 }
 
                 var output = Bitmap.CreateScaledBitmap(color, (int)(color.Width * scale), (int)(color.Height * scale), true);
+                color.Recycle();
                 this.RenderedFile.Add(fileName, output);
 
                 return output;

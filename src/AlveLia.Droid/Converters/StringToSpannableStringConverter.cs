@@ -15,6 +15,11 @@ namespace AlveLia.Droid.Converters
     {
         protected override SpannableString Convert(string value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value == null)
+            {
+                return null;
+            }
+
             // 画像に置き換える文字列
             string imgBeforStringL = "(LR)";
             string imgBeforStringB = "(TB)";

@@ -23,6 +23,8 @@ namespace AlveLia.Droid.CustomBindings
         public const string BindingPropertyName = "CustomPhotoView";
         private readonly PhotoView _view;
         private IMvxCommand _command;
+        private readonly MvxSubscriptionToken _changeToken;
+        private readonly MvxSubscriptionToken _saveToken;
 
 
         /// <summary>
@@ -39,7 +41,7 @@ namespace AlveLia.Droid.CustomBindings
 
             // 原稿設定チェンジ通知受信
             subscriptionChangeToken?.Dispose();
-            subscriptionChangeToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().SubscribeOnMainThread<DigitizerScaleChangeMessage>(message =>
+            subscriptionChangeToken = _changeToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().SubscribeOnMainThread<DigitizerScaleChangeMessage>(message =>
             {
                 _view.DisplayMatrix = (Android.Graphics.Matrix)_viewInfo.Matrix;
                 _view.ImageMatrix = _view.DisplayMatrix;
@@ -49,7 +51,7 @@ namespace AlveLia.Droid.CustomBindings
 
             // 原稿設定保存通知受信
             subscriptionSaveToken?.Dispose();
-            subscriptionSaveToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().SubscribeOnMainThread<DigitizerScaleSaveMessage>(message =>
+            subscriptionSaveToken = _saveToken = Mvx.IoCProvider.Resolve<IMvxMessenger>().SubscribeOnMainThread<DigitizerScaleSaveMessage>(message =>
             {
                 _viewInfo.Matrix = _view.SuppMatrix;
 
@@ -74,8 +76,9 @@ namespace AlveLia.Droid.CustomBindings
 
         ~CustomPhotoViewTargetBinding()
         {
-            subscriptionChangeToken?.Dispose();
-            subscriptionSaveToken?.Dispose();
+            // このバインディングの購読だけを解除する(後のバインディングの購読は残す)
+            _changeToken?.Dispose();
+            _saveToken?.Dispose();
         }
 
 

@@ -41,6 +41,7 @@ namespace AlveLia.Droid.CustomBindings
         protected override void SetValueImpl(TextView target, ProgramCell.CellState state)
         {
             int imgId = 0;
+            _textView.Alpha = 1f;
 
             switch (state)
             {

@@ -174,6 +174,7 @@ namespace AlveLia.Droid.Services
                 catch (Exception e)
                 {
                     LogModel.WriteLog(e.ToString());
+                    throw;
                 }
             });
 
@@ -306,7 +307,7 @@ namespace AlveLia.Droid.Services
                     do
                     {
                         readSize = inputStream.Read(readBytes, 0, readBytes.Length);
-                        if (readSize == 0)
+                        if (readSize <= 0)
                         {
                             throw new System.NotImplementedException();
                         }

@@ -20,10 +20,13 @@ public sealed class MvxSubscriptionToken : IDisposable
     public void Dispose() => _dispose();
 }
 
+// here every subscription is held until its token is disposed, whichever reference is asked for
+public enum MvxReference { Weak, Strong }
+
 public interface IMvxMessenger
 {
     MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
-    MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
+    MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak) where TMessage : MvxMessage;
     void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
 }
 
@@ -34,7 +37,7 @@ public class MvxMessengerHub : IMvxMessenger
     public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage
         => Add(typeof(TMessage), m => deliveryAction((TMessage)m), false);
 
-    public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage
+    public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak) where TMessage : MvxMessage
         => Add(typeof(TMessage), m => deliveryAction((TMessage)m), true);
 
     public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage

@@ -74,6 +74,9 @@ namespace AlveLia.Droid.Views.Help
             subscriptionPlayImageReloadToken = null;
             subscriptionAnnexPlayImageReloadToken?.Dispose();
             subscriptionAnnexPlayImageReloadToken = null;
+
+            // 表示中の付属物ポップアップを閉じる
+            ManageChangeMasterAnnex(null, false);
         }
 
         /// <summary>

@@ -77,6 +77,14 @@ namespace AlveLia.Droid.Views.Main
             });
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            _subscriptionBackToken?.Dispose();
+            _subscriptionPopBackStackToken?.Dispose();
+            _subscriptionErrorCloseToken?.Dispose();
+        }
+
         protected override void OnCreate(Bundle bundle)
         {
             LogModel.WriteLog("Start");
@@ -508,7 +516,7 @@ namespace AlveLia.Droid.Views.Main
             LogModel.WriteLog("backCount=" + backCount.ToString());
             LogModel.WriteLog("entryCnt=" + entryCnt.ToString());
 
-            if (entryCnt >= backCount)
+            if (backCount >= 1 && entryCnt >= backCount)
             {
                 LogModel.WriteLog("フラグメント一覧");
                 for (int i = 0; i < entryCnt; i++)
