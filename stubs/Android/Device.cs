@@ -302,7 +302,7 @@ public class Device
         _ => null
     };
 
-    string Name(View v) => v.Name ?? (v.Id != 0 ? Res.Name(v.Id) : null);
+    string Name(View v) => v.Name ?? (v.Id != View.NoId ? Res.Name(v.Id) : null);
     static IEnumerable<View> Walk(View v) => v is ViewGroup g ? g.Children.ToList().SelectMany(Walk).Prepend(v) : new[] { v };
 
     // a dialog keeps touches from the activity below

@@ -23,8 +23,9 @@ public enum MotionEventActions { Down = 0, Up = 1 }
 public class View : Java.Lang.Object
 {
     public View(Context context, IAttributeSet attrs = null) { Context = context; }
+    public const int NoId = -1;
     public Context Context { get; }
-    public int Id { get; set; }
+    public int Id { get; set; } = NoId;
     public ViewStates Visibility { get; set; }
     public virtual bool Enabled { get; set; } = true;
     public float Alpha { get; set; } = 1;

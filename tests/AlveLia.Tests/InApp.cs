@@ -140,6 +140,9 @@ namespace AlveLia.Tests
             Assert.Same(thumb, Convert("ByteToThumbnailBitmap", pdf, "1"));
             pdf[0] = "other folder";
             Assert.NotSame(thumb, Convert("ByteToThumbnailBitmap", pdf, "1"));
+            // a screen without a width keeps the page's own size
+            pdf[0] = "program folder";
+            Assert.True(((Android.Graphics.Bitmap)Convert("ByteToThumbnailBitmap", pdf)).Width > thumb.Width);
 
             var registry = App.Get<IMvxTargetBindingFactoryRegistry>();
             app.Device.OnMain(() =>

@@ -57,7 +57,7 @@ namespace AlveLia.Droid.Converters
 
             // プログラム選択画面かプリント選択画面かで改行幅を変更する
             float thumbnailWidth = 0;
-            if (parameter.ToString() == "1")
+            if (parameter?.ToString() == "1")
             {
                 // 一個横のプリント選択終了位置までにする
                 thumbnailWidth = Application.Context.Resources.GetDimension(Resource.Dimension.btnColumnWith);
@@ -85,7 +85,12 @@ namespace AlveLia.Droid.Converters
 
                 double scale = 1;
 
-                if (color.Width >= color.Height)
+                // 幅の指定がない画面では原寸のまま
+                if (thumbnailWidth == 0)
+                {
+                    scale = 1;
+                }
+                else if (color.Width >= color.Height)
                 {
                     scale = thumbnailWidth / color.Width;
                 }

@@ -87,7 +87,7 @@ namespace AlveLia.Droid.CustomBindings
             catch (System.Exception e)
             {
                 // idから名前を検索し、原因となったアイコンの情報を記録
-                var name = resource.GetResourceEntryName(imageView.Id);
+                var name = imageView.Id == View.NoId ? "" : resource.GetResourceEntryName(imageView.Id);
                 LogModel.WriteLog($"描画失敗：[{name}, {path}]\n" + e);
             }
         }

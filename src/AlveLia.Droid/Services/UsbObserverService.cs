@@ -137,6 +137,8 @@ namespace AlveLia.Droid.Services
                         MainApplication mainApp = (MainApplication)MvxAndroidApplication.Instance;
                         if (mainApp.LifecycleCallback.IsAppBackground())
                         {
+                            // 許可待ちは終える(フォアグラウンドで再要求できるように)
+                            isPermissionPending = false;
                             break;
                         }
 
