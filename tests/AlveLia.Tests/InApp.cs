@@ -334,9 +334,9 @@ namespace AlveLia.Tests
             var d = app.Device;
             MainApplication.ToastShort("short");
             MainApplication.ToastLong("long");
-            App.Get<IToastService>().ShowThost("first");
+            App.Get<IToastService>().ShowToast("first");
             d.Idle();
-            App.Get<IToastService>().ShowThost("second");
+            App.Get<IToastService>().ShowToast("second");
             d.Idle();
             var s = d.Screen();
             Assert.Contains("toast \"short\"", s);

@@ -11,7 +11,7 @@ namespace AlveLia.Core.Services
         void SetToastView(object view, object textView);
         void SetView(object view);
         void ShowTooltip(string text, int x, int y);
-        void ShowThost(string info);
+        void ShowToast(string info);
         void ShowSnackbar(string info);
         void ShowSnackbarAction(string info, string button, MvxMessage message);
     }

@@ -119,7 +119,7 @@ namespace AlveLia.Core.ViewModels
         protected static void ShowConnectError() => Get<IDialogService>().ShowButtonDialog(Resources.ConnectErrorTitle,
             Resources.ConnectErrorMessage, null, Resources.Ok, DialogModel.DialogType.ConnectError);
 
-        protected static void Toast(string text) => Get<IToastService>().ShowThost(text);
+        protected static void Toast(string text) => Get<IToastService>().ShowToast(text);
     }
 
     /// <summary>

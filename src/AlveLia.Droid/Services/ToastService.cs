@@ -61,7 +61,7 @@ namespace AlveLia.Droid.Services
             }, 1000);
         }
 
-        public void ShowThost(string info)
+        public void ShowToast(string info)
         {
             if (_toast != null) {
                 _toast.Cancel();
