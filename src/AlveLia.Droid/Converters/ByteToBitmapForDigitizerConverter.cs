@@ -657,8 +657,8 @@ namespace AlveLia.Droid.Converters
         /// <returns></returns>
         private static Bitmap GetDigitizerAreaBitmap(Bitmap bitmap, int color, int digitizeColor)
         {
-            Bitmap bitmap1 = bitmap.Copy(Bitmap.Config.Argb8888, true);
-            Canvas canvas = new Canvas(bitmap1);
+            Bitmap resultBitmap = bitmap.Copy(Bitmap.Config.Argb8888, true);
+            Canvas canvas = new Canvas(resultBitmap);
             canvas.DrawColor(new Color(color));
             Paint paint = new Paint { Color = new Color(digitizeColor), StrokeWidth = 1 };
 
@@ -691,7 +691,7 @@ namespace AlveLia.Droid.Converters
                 }
                 canvas.Dispose();
             }
-            return bitmap1;
+            return resultBitmap;
         }
 
         private static void GetDigitizerTwoPointAreaBitmap(ref Bitmap bitmap, TuchPoint[] points, ref Canvas canvas, ref Paint paint)
@@ -786,8 +786,8 @@ namespace AlveLia.Droid.Converters
         /// <returns></returns>
         private Bitmap DrawDigitizeColor(Bitmap bitmap, TuchPoint[] twoPoints, TuchPoint[] multiPoints, int color, int digitizeColor)
         {
-            Bitmap bitmap1 = bitmap.Copy(Bitmap.Config.Argb8888, true);
-            Canvas canvas = new Canvas(bitmap1);
+            Bitmap resultBitmap = bitmap.Copy(Bitmap.Config.Argb8888, true);
+            Canvas canvas = new Canvas(resultBitmap);
             canvas.DrawColor(Color.White);
             Paint paint = new Paint();
             var filter = new PorterDuffColorFilter(new Color(color), PorterDuff.Mode.SrcAtop);
@@ -820,7 +820,7 @@ namespace AlveLia.Droid.Converters
                 bitmap.Dispose();
                 canvas.Dispose();
             }
-            return bitmap1;
+            return resultBitmap;
         }
 
         /// <summary>
@@ -901,8 +901,8 @@ namespace AlveLia.Droid.Converters
         /// <returns></returns>
         private Bitmap DrawAreaLine(Bitmap bitmap, TuchPoint[] twoPoints, TuchPoint[] multiPoints)
         {
-            Bitmap bitmap1 = bitmap.Copy(Bitmap.Config.Argb8888, true);
-            Canvas canvas = new Canvas(bitmap1);
+            Bitmap resultBitmap = bitmap.Copy(Bitmap.Config.Argb8888, true);
+            Canvas canvas = new Canvas(resultBitmap);
             Paint paint = new Paint { Color = _passiveAreaColor, StrokeWidth = _lineWidth };
             try
             {
@@ -927,7 +927,7 @@ namespace AlveLia.Droid.Converters
                 bitmap.Dispose();
                 canvas.Dispose();
             }
-            return bitmap1;
+            return resultBitmap;
         }
 
         private void DrawTwoPointLine(TuchPoint[] points, ref Canvas canvas, ref Paint paint)
@@ -1108,8 +1108,8 @@ namespace AlveLia.Droid.Converters
             {
                 return bitmap;
             }
-            Bitmap bitmap1 = bitmap.Copy(Bitmap.Config.Argb8888, true);
-            Canvas canvas = new Canvas(bitmap1);
+            Bitmap resultBitmap = bitmap.Copy(Bitmap.Config.Argb8888, true);
+            Canvas canvas = new Canvas(resultBitmap);
             Paint paint = new Paint { Color = _activeAreaColor, StrokeWidth = _lineWidth };
 
             try
@@ -1135,7 +1135,7 @@ namespace AlveLia.Droid.Converters
                 bitmap.Dispose();
                 canvas.Dispose();
             }
-            return bitmap1;
+            return resultBitmap;
         }
 
         /// <summary>

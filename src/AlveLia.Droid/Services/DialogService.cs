@@ -49,8 +49,8 @@ namespace AlveLia.Droid.Services
         public void ShowSingleChoiceDialog(string title, string ok, string cancel, string[] items, int selectIndex, DialogId id)
         {
             // ネイティブのダイアログを表示する前にカレントアクティビティを設定
-            var activity1 = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activ = activity1.Activity;
+            var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activ = topActivity.Activity;
 
 
             Info = new DialogInfo()
@@ -93,8 +93,8 @@ namespace AlveLia.Droid.Services
             
 
             // ネイティブのダイアログを表示する前にカレントアクティビティを設定
-            var activity1 = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activ = activity1.Activity;
+            var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activ = topActivity.Activity;
 
 
             // ダイアログレイアウト取得
@@ -247,8 +247,8 @@ namespace AlveLia.Droid.Services
         public void ShowConfirmAdministratorDialog()
         {
             // ネイティブのダイアログを表示する前にカレントアクティビティを設定
-            var activity1 = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activ = activity1.Activity;
+            var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activ = topActivity.Activity;
 
 
             // ダイアログレイアウト取得
@@ -332,8 +332,8 @@ namespace AlveLia.Droid.Services
             }
 
             // ネイティブのダイアログを表示する前にカレントアクティビティを設定
-            var activity1 = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activ = activity1.Activity;
+            var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activ = topActivity.Activity;
 
             // ダイアログレイアウト取得
             var inflate = (LayoutInflater)activ.LayoutInflater;

@@ -212,12 +212,12 @@ namespace AlveLia.Droid.Services
                     var files = nonContentFile.ListFiles();
                     if (files != null)
                     {
-                        foreach (var file2 in files)
+                        foreach (var documentFile in files)
                         {
-                            var extension = Path.GetExtension(file2.Name);
-                            if (file2.IsFile && extension.ToLower() == ".pdf")
+                            var extension = Path.GetExtension(documentFile.Name);
+                            if (documentFile.IsFile && extension.ToLower() == ".pdf")
                             {
-                                fileEntries.Add(file2.Name, file2.Uri.ToString());
+                                fileEntries.Add(documentFile.Name, documentFile.Uri.ToString());
                             }
                         }
                     }

@@ -104,9 +104,9 @@ namespace AlveLia.Droid.Services
                 textView.SetTextSize(Android.Util.ComplexUnitType.Dip, 13);
             }
 
-            var button2 = (Button)_snackBar.View.FindViewById(Google.Android.Material.Resource.Id.snackbar_action);
-            button2.SetAllCaps(false);
-            button2.SetTextSize(Android.Util.ComplexUnitType.Dip, 13);
+            var actionButton = (Button)_snackBar.View.FindViewById(Google.Android.Material.Resource.Id.snackbar_action);
+            actionButton.SetAllCaps(false);
+            actionButton.SetTextSize(Android.Util.ComplexUnitType.Dip, 13);
             _snackBar.Show();
         }
     }

@@ -22,8 +22,8 @@ namespace AlveLia.Droid.Views.Print
             base.OnViewCreated(view, savedInstanceState);
 
             // Toastのセット
-            var view1 = view.FindViewById(Resource.Id.tContainerLayout);
-            Mvx.IoCProvider.Resolve<Core.Services.IToastService>().SetView(view1);
+            var containerLayout = view.FindViewById(Resource.Id.tContainerLayout);
+            Mvx.IoCProvider.Resolve<Core.Services.IToastService>().SetView(containerLayout);
 
             Activity.Title = ((MainContainerActivity)Activity).PrintModeDisplayTitle;
 

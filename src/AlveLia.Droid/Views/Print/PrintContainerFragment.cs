@@ -49,8 +49,8 @@ namespace AlveLia.Droid.Views.Print
             }
 
             // Toastのセット
-            var view1 = view.FindViewById(Resource.Id.tContainerLayout);
-            Mvx.IoCProvider.Resolve<Core.Services.IToastService>().SetView(view1);
+            var containerLayout = view.FindViewById(Resource.Id.tContainerLayout);
+            Mvx.IoCProvider.Resolve<Core.Services.IToastService>().SetView(containerLayout);
 
             //toggleSw_Continuous
             toggleSw_Continuous = (SwitchCompat)view.FindViewById(Resource.Id.swOrderTape);
@@ -58,14 +58,14 @@ namespace AlveLia.Droid.Views.Print
                 toggleSw_Continuous.CheckedChange += ToggleSw_Continuous_CheckedChange;
 
             //toggleSw_TapeSorter
-            MvxFrameControl mvxFrameControl = (MvxFrameControl)view.FindViewById(Resource.Id.fc_ordertape);
-            toggleSw_Tape = (SwitchCompat)mvxFrameControl.FindViewById(Resource.Id.swOrderTape);
+            MvxFrameControl orderTapeFrameControl = (MvxFrameControl)view.FindViewById(Resource.Id.fc_ordertape);
+            toggleSw_Tape = (SwitchCompat)orderTapeFrameControl.FindViewById(Resource.Id.swOrderTape);
             if (toggleSw_Tape != null)
                 toggleSw_Tape.CheckedChange += ToggleSw_Tape_CheckedChange;
 
             //toggleSw_Paper
-            MvxFrameControl mvxFrameControl1 = (MvxFrameControl)view.FindViewById(Resource.Id.fc_orderpaper);
-            toggleSw_Paper = (SwitchCompat)mvxFrameControl1.FindViewById(Resource.Id.swOrderTape);
+            MvxFrameControl orderPaperFrameControl = (MvxFrameControl)view.FindViewById(Resource.Id.fc_orderpaper);
+            toggleSw_Paper = (SwitchCompat)orderPaperFrameControl.FindViewById(Resource.Id.swOrderTape);
             if (toggleSw_Paper != null)
                 toggleSw_Paper.CheckedChange += ToggleSw_Paper_CheckedChange;
         }
