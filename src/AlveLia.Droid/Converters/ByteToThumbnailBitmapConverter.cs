@@ -63,22 +63,22 @@ namespace AlveLia.Droid.Converters
                 thumbnailWidth = Application.Context.Resources.GetDimension(Resource.Dimension.btnColumnWith);
             }
 
-            Android.Graphics.Bitmap color = null;
+            Android.Graphics.Bitmap pageBitmap = null;
             try
             {
                 var uri = Android.Net.Uri.Parse(path);
                 var fileDescriptor = Application.Context.ContentResolver.OpenFileDescriptor(uri, "r");
                 var renderer = new Android.Graphics.Pdf.PdfRenderer(fileDescriptor);
                 var page = renderer.OpenPage(0);
-                color = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
-                var canvas = new Canvas(color);
+                pageBitmap = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
+                var canvas = new Canvas(pageBitmap);
                 var paint = new Paint()
                 {
                     Color = Color.White
                 };
                 canvas.DrawRect(0, 0, page.Width, page.Height, paint);
 
-                page.Render(color, null, null, Android.Graphics.Pdf.PdfRenderMode.ForDisplay);
+                page.Render(pageBitmap, null, null, Android.Graphics.Pdf.PdfRenderMode.ForDisplay);
 
                 page.Close();
                 renderer.Close();
@@ -90,17 +90,17 @@ namespace AlveLia.Droid.Converters
                 {
                     scale = 1;
                 }
-                else if (color.Width >= color.Height)
+                else if (pageBitmap.Width >= pageBitmap.Height)
                 {
-                    scale = thumbnailWidth / color.Width;
+                    scale = thumbnailWidth / pageBitmap.Width;
                 }
                 else
                 {
-                    scale = thumbnailWidth / color.Height;
+                    scale = thumbnailWidth / pageBitmap.Height;
                 }
 
-                var output = Bitmap.CreateScaledBitmap(color, (int)(color.Width * scale), (int)(color.Height * scale), true);
-                color.Recycle();
+                var output = Bitmap.CreateScaledBitmap(pageBitmap, (int)(pageBitmap.Width * scale), (int)(pageBitmap.Height * scale), true);
+                pageBitmap.Recycle();
                 this.RenderedFile.Add(fileName, output);
 
                 return output;

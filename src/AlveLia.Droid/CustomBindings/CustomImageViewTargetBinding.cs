@@ -70,14 +70,14 @@ namespace AlveLia.Droid.CustomBindings
                 if (path.Contains(".svg"))
                 {
                     // SVG画像を取得
-                    var svgImageView = Caverock.AndroidSvg.SVG.GetFromResource(context, resId);
+                    var svg = Caverock.AndroidSvg.SVG.GetFromResource(context, resId);
 
                     // 画像のサイズを取得する
-                    svgImageView.DocumentWidth = svgImageView.DocumentViewBox.Width() * resource.DisplayMetrics.Density;
-                    svgImageView.DocumentHeight = svgImageView.DocumentViewBox.Height() * resource.DisplayMetrics.Density;
-                    Picture draw = svgImageView.RenderToPicture();
-                    PictureDrawable Drawable = new PictureDrawable(draw);
-                    imageView.SetImageDrawable(Drawable);
+                    svg.DocumentWidth = svg.DocumentViewBox.Width() * resource.DisplayMetrics.Density;
+                    svg.DocumentHeight = svg.DocumentViewBox.Height() * resource.DisplayMetrics.Density;
+                    Picture picture = svg.RenderToPicture();
+                    PictureDrawable drawable = new PictureDrawable(picture);
+                    imageView.SetImageDrawable(drawable);
                 }
                 else
                 {

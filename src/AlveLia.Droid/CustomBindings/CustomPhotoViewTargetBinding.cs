@@ -92,13 +92,13 @@ namespace AlveLia.Droid.CustomBindings
         {
             if (this._command == null) return;
 
-            var tuchInfo = new TuchPoint
+            var tuchPoint = new TuchPoint
             {
                 X = e.X,
                 Y = e.Y
             };
             // コマンドを実行する
-            this._command.Execute(tuchInfo);
+            this._command.Execute(tuchPoint);
         }
 
 

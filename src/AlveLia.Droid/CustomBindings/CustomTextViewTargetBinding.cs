@@ -47,7 +47,7 @@ namespace AlveLia.Droid.CustomBindings
             {
                 case ProgramCell.CellState.NotSelected:
                     imgId = Resource.Drawable.btn_base_l;
-                    _textView.SetTextColor(this.GetClolorByResId(Resource.Color.PrientProgramIcon));
+                    _textView.SetTextColor(this.GetColorByResId(Resource.Color.PrientProgramIcon));
                     break;
                 case ProgramCell.CellState.NotSelectedBevel:
                     imgId = Resource.Drawable.btn_base_30_l;
@@ -55,11 +55,11 @@ namespace AlveLia.Droid.CustomBindings
                     break;
                 case ProgramCell.CellState.NotSelectedEnvelope:
                     imgId = Resource.Drawable.btn_base_l_envelope;
-                    _textView.SetTextColor(this.GetClolorByResId(Resource.Color.PrientProgramIcon));
+                    _textView.SetTextColor(this.GetColorByResId(Resource.Color.PrientProgramIcon));
                     break;
                 case ProgramCell.CellState.Dark:
                     imgId = Resource.Drawable.btn_base_30_l_gray;
-                    _textView.SetTextColor(this.GetClolorByResId(Resource.Color.PrientProgramIcon));
+                    _textView.SetTextColor(this.GetColorByResId(Resource.Color.PrientProgramIcon));
                     break;
                 case ProgramCell.CellState.Light:
                     imgId = Resource.Drawable.btn_base_30_l_blue;
@@ -88,7 +88,7 @@ namespace AlveLia.Droid.CustomBindings
         /// </summary>
         /// <param name="resId">リソースID</param>
         /// <returns>色情報</returns>
-        private Android.Graphics.Color GetClolorByResId(int resId)
+        private Android.Graphics.Color GetColorByResId(int resId)
         {
             return new Android.Graphics.Color(Application.Context.GetColor(resId));
         }

@@ -241,10 +241,10 @@ namespace AlveLia.Droid.Views.Main
                             return;
                         }
 
-                        var digitizePreviewFragment = (TwocolorPreviewFragment)fragment;
+                        var twocolorPreviewFragment = (TwocolorPreviewFragment)fragment;
 
                         // プリンター状態監視を停止した場合、戻るが出るのでそれを消す
-                        BackWaitView(digitizePreviewFragment.ViewModel.GetPrinterModeByScanPrintSetting());
+                        BackWaitView(twocolorPreviewFragment.ViewModel.GetPrinterModeByScanPrintSetting());
 
                         var backCnt = GetCountToBackToFragment("ScanFragment");
                         PopBackStack(backCnt);
@@ -274,12 +274,12 @@ namespace AlveLia.Droid.Views.Main
                         {
                             return;
                         }
-                        var digitizePreviewFragment = (DuplexPreviewFragment)fragment;
-                        digitizePreviewFragment.ViewModel.ResetSettingsForRescan();
+                        var duplexPreviewFragment = (DuplexPreviewFragment)fragment;
+                        duplexPreviewFragment.ViewModel.ResetSettingsForRescan();
 
 
                         // プリンター状態監視を停止した場合、戻るが出るのでそれを消す
-                        BackWaitView(digitizePreviewFragment.ViewModel.GetPrinterModeByScanPrintSetting());
+                        BackWaitView(duplexPreviewFragment.ViewModel.GetPrinterModeByScanPrintSetting());
 
                         var backCnt = GetCountToBackToFragment("ScanFragment");
                         PopBackStack(backCnt);
