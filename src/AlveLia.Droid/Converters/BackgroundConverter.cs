@@ -28,7 +28,7 @@ namespace AlveLia.Droid.Converters
 
             Drawable drawable;
 
-            if (value != para.ToString())
+            if (value != para)
             {
                 drawable = Android.App.Application.Context.GetDrawable(Resource.Drawable.oval_gray);
             }

@@ -958,10 +958,8 @@ namespace AlveLia.Droid.Converters
                 // 仮点があれば描画する
                 if (points.Length % 2 != 0)
                 {
-                    var X = points[points.Length - 1].X * canvas.Width;
-                    var Y = points[points.Length - 1].Y * canvas.Height;
-                    int x = (int)X;
-                    int y = (int)Y;
+                    int x = (int)(points[points.Length - 1].X * canvas.Width);
+                    int y = (int)(points[points.Length - 1].Y * canvas.Height);
                     Paint pointPaint = new Paint { Color = _pointFillColor, StrokeWidth = _lineWidth };
                     pointPaint.SetStyle(Paint.Style.Fill);
                     canvas.DrawRect(new Rect(x - _lineWidth, y - _lineWidth, x + _lineWidth, y + _lineWidth), pointPaint);
@@ -989,10 +987,8 @@ namespace AlveLia.Droid.Converters
                 for (int i = 0; i < points.Length; i++)
                 {
                     Path path = new Path();
-                    var minX = points[i].X * canvas.Width;
-                    var minY = points[i].Y * canvas.Height;
-                    var startX = (int)minX;
-                    var startY = (int)minY;
+                    var startX = (int)(points[i].X * canvas.Width);
+                    var startY = (int)(points[i].Y * canvas.Height);
                     path.MoveTo(startX, startY);
                     List<TuchPoint> newPoints = new List<TuchPoint>();
                     for (i++; i < points.Length; i++)
@@ -1016,10 +1012,8 @@ namespace AlveLia.Droid.Converters
                     {
                         foreach (TuchPoint point in newPoints)
                         {
-                            var X = point.X * canvas.Width;
-                            var Y = point.Y * canvas.Height;
-                            int x = (int)X;
-                            int y = (int)Y;
+                            int x = (int)(point.X * canvas.Width);
+                            int y = (int)(point.Y * canvas.Height);
                             path.LineTo(x, y);
                         }
                         if (newPoints[newPoints.Count - 1].IsFix)
@@ -1040,10 +1034,8 @@ namespace AlveLia.Droid.Converters
 
                         foreach (TuchPoint point in newPoints)
                         {
-                            var X = point.X * canvas.Width;
-                            var Y = point.Y * canvas.Height;
-                            int x = (int)X;
-                            int y = (int)Y;
+                            int x = (int)(point.X * canvas.Width);
+                            int y = (int)(point.Y * canvas.Height);
                             Paint pointPaint = new Paint { Color = _pointFillColor, StrokeWidth = _lineWidth };
                             pointPaint.SetStyle(Paint.Style.Fill);
                             canvas.DrawRect(new Rect(x - _lineWidth, y - _lineWidth, x + _lineWidth, y + _lineWidth), pointPaint);
@@ -1194,10 +1186,8 @@ namespace AlveLia.Droid.Converters
         {
             int selectIndex = points.ToList().FindIndex(p => p.X == _tuchList[_selectAreaIndex].X && p.Y == _tuchList[_selectAreaIndex].Y);
             Path path = new Path();
-            var minX = points[selectIndex].X * canvas.Width;
-            var minY = points[selectIndex].Y * canvas.Height;
-            var startX = (int)minX;
-            var startY = (int)minY;
+            var startX = (int)(points[selectIndex].X * canvas.Width);
+            var startY = (int)(points[selectIndex].Y * canvas.Height);
             path.MoveTo(startX, startY);
             List<TuchPoint> newPoints = new List<TuchPoint>();
             for (selectIndex++; selectIndex < points.Length; selectIndex++)
@@ -1215,10 +1205,8 @@ namespace AlveLia.Droid.Converters
 
             foreach (TuchPoint point in newPoints)
             {
-                var X = point.X * canvas.Width;
-                var Y = point.Y * canvas.Height;
-                int x = (int)X;
-                int y = (int)Y;
+                int x = (int)(point.X * canvas.Width);
+                int y = (int)(point.Y * canvas.Height);
                 path.LineTo(x, y);
             }
             path.Close();
@@ -1249,10 +1237,8 @@ namespace AlveLia.Droid.Converters
 
             foreach (TuchPoint point in newPoints)
             {
-                var X = point.X * canvas.Width;
-                var Y = point.Y * canvas.Height;
-                int x = (int)X;
-                int y = (int)Y;
+                int x = (int)(point.X * canvas.Width);
+                int y = (int)(point.Y * canvas.Height);
                 Paint pointPaint = new Paint { Color = _pointFillColor, StrokeWidth = _lineWidth };
                 pointPaint.SetStyle(Paint.Style.Fill);
                 canvas.DrawRect(new Rect(x - _lineWidth, y - _lineWidth, x + _lineWidth, y + _lineWidth), pointPaint);

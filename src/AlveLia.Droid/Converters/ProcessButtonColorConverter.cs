@@ -23,7 +23,7 @@ namespace AlveLia.Droid.Converters
             }
             var para = parameter.ToString();
 
-            if(value == para.ToString())
+            if(value == para)
             {
                 return new Color(Android.App.Application.Context.GetColor(Resource.Color.PrientText));
             }

@@ -98,7 +98,7 @@ namespace AlveLia.Droid.Services
 
 
             // ダイアログレイアウト取得
-            var inflate = (LayoutInflater)activ.LayoutInflater;
+            var inflate = activ.LayoutInflater;
             Android.Views.View view = inflate.Inflate(Resource.Layout.dialog_text_edit, null);
 
             // テキスト取得
@@ -107,26 +107,25 @@ namespace AlveLia.Droid.Services
             EditText entryText = view.FindViewById<EditText>(Resource.Id.etInput);
             entryText.Text = text;
 
-            int MAX_WORD_COUNT = maxWordCount;
             int MAX_WORD_HALF_COUNT = maxWordCount / 2;
             TextView etCountText = view.FindViewById<TextView>(Resource.Id.etCountText);
             int wordCount = StrToNumOfHalfSize(entryText.Text);
-            etCountText.Text = wordCount.ToString() + "/" + MAX_WORD_COUNT.ToString();
+            etCountText.Text = wordCount.ToString() + "/" + maxWordCount.ToString();
 
             entryText.TextChanged += (object sender, TextChangedEventArgs e) =>
             {
                 string str = e.Text.ToString();
                 wordCount = StrToNumOfHalfSize(str);
-                if (wordCount > MAX_WORD_COUNT)
+                if (wordCount > maxWordCount)
                 {
                     string rs = str.Substring(0, MAX_WORD_HALF_COUNT);
                     int i = MAX_WORD_HALF_COUNT;
-                    while (StrToNumOfHalfSize(rs) < MAX_WORD_COUNT)
+                    while (StrToNumOfHalfSize(rs) < maxWordCount)
                     {
                         rs += str.Substring(i, 1);
                         i++;
                     }
-                    if (StrToNumOfHalfSize(rs) > MAX_WORD_COUNT)
+                    if (StrToNumOfHalfSize(rs) > maxWordCount)
                     {
                         rs = rs.Substring(0, rs.Length - 1);
                     }
@@ -134,7 +133,7 @@ namespace AlveLia.Droid.Services
                     entryText.SetSelection(rs.Length);  // カーソルを移動する（カーソルは選択した位置に移動する）
                     wordCount = StrToNumOfHalfSize(entryText.Text);
                 }
-                etCountText.Text = wordCount.ToString() + "/" + MAX_WORD_COUNT.ToString();
+                etCountText.Text = wordCount.ToString() + "/" + maxWordCount.ToString();
             };
 
             // ダイアログ取得
@@ -252,7 +251,7 @@ namespace AlveLia.Droid.Services
 
 
             // ダイアログレイアウト取得
-            var inflate = (LayoutInflater)activ.LayoutInflater;
+            var inflate = activ.LayoutInflater;
             Android.Views.View view = inflate.Inflate(Resource.Layout.dialog_confirm_administrator, null);
 
 
@@ -282,8 +281,7 @@ namespace AlveLia.Droid.Services
 
 
             // イメージ入れる
-            var context = (Android.Content.Context)activ;
-            Drawable drawble = context.GetDrawable(Resource.Drawable.lock_black_48dp);
+            Drawable drawble = activ.GetDrawable(Resource.Drawable.lock_black_48dp);
             drawble.SetBounds(0, 0, drawble.IntrinsicWidth, drawble.IntrinsicHeight);
 
             // Imageを設定するために対象文字列のPossitionを取得
@@ -336,7 +334,7 @@ namespace AlveLia.Droid.Services
             var activ = topActivity.Activity;
 
             // ダイアログレイアウト取得
-            var inflate = (LayoutInflater)activ.LayoutInflater;
+            var inflate = activ.LayoutInflater;
             Android.Views.View view = inflate.Inflate(Resource.Layout.dialog_button, null);
 
             //topTitle設定

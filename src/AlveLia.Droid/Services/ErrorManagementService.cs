@@ -78,8 +78,7 @@ namespace AlveLia.Droid.Services
             {
                 var mvxAndroidCurrentTopActivity = Mvx.IoCProvider?.Resolve<IMvxAndroidCurrentTopActivity>();
                 var fragmentManager = (mvxAndroidCurrentTopActivity.Activity as Views.Main.MainContainerActivity).SupportFragmentManager;
-                var cnt = fragmentManager.FindFragmentById(Resource.Id.mainContainer);
-                return cnt;
+                return fragmentManager.FindFragmentById(Resource.Id.mainContainer);
             }
             catch
             {

@@ -169,7 +169,7 @@ namespace AlveLia.Droid.Services
                 path = path.Replace("home:", ":Documents/");
                 if (path.EndsWith("/"))
                 {
-                    path = path.Substring(0, path.Length - 1 - 0);
+                    path = path.Substring(0, path.Length - 1);
                 }
             }
 

@@ -286,7 +286,7 @@ namespace AlveLia.Droid.Views.Main
                     }
                     else if (fragment.GetType() == typeof(ScanFragment))
                     {
-                        var scanFragment = ((ScanFragment)fragment);
+                        var scanFragment = (ScanFragment)fragment;
                         if (scanFragment.ViewModel.IsFirstPaper())
                         {
                             PopBackStack(1);
@@ -578,7 +578,7 @@ namespace AlveLia.Droid.Views.Main
         {
             if (f.ViewModel.PrintProgram.IsVisibleProgramMenu)
             {
-                var pdlBtn = (MvvmCross.Platforms.Android.Binding.Views.MvxFrameControl)f.View.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxFrameControl>(Resource.Id.btnChangePdl);
+                var pdlBtn = f.View.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxFrameControl>(Resource.Id.btnChangePdl);
                 var rect = new Rect();
                 pdlBtn.GetGlobalVisibleRect(rect);
                 if (!rect.Contains(x, y))
@@ -598,7 +598,7 @@ namespace AlveLia.Droid.Views.Main
                 var t = v as AppCompatTextView;
                 if (t != null)
                 {
-                    ((TextView)t).SetTextSize(Android.Util.ComplexUnitType.Dip, 21);
+                    t.SetTextSize(Android.Util.ComplexUnitType.Dip, 21);
                 }
             }
         }
