@@ -13,6 +13,7 @@ using AlveLia.Core.ViewModels.Main;
 using AlveLia.Droid.Views.Print;
 using AlveLia.Core.Properties;
 using AlveLia.Core.Services;
+using AlveLia.Droid.Services;
 using Android.Graphics;
 using AlveLia.Droid.Views.Menu;
 using AlveLia.Core.ViewModels.Menu;
@@ -46,7 +47,7 @@ namespace AlveLia.Droid.Views.Main
         public override void OnActivityResult(int reqCode, int resCode, Intent data)
         {
             int no = reqCode & 0xFFFF;
-            if (no == 2 && resCode == (int)Result.Ok && data != null)
+            if (no == FileService.REQUEST_CODE_SELECT_FILE && resCode == (int)Result.Ok && data != null)
             {
                 Mvx.IoCProvider.Resolve<IFileService>().OpenDocument(data.DataString);
             }
