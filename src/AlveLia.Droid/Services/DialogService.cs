@@ -323,8 +323,8 @@ namespace AlveLia.Droid.Services
             }
 
             MainApplication mainApplication = (MainApplication)MvxAndroidApplication.Instance;
-            LifecycleCallback lyfeListener = mainApplication.LifecycleCallback;
-            if (lyfeListener.IsAppBackground())
+            LifecycleCallback lifecycleCallback = mainApplication.LifecycleCallback;
+            if (lifecycleCallback.IsAppBackground())
             {
                 return;
             }
